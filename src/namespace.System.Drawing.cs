@@ -1,0 +1,6 @@
+namespace System.Drawing
+{
+	class Color
+	{
+	}
+}
