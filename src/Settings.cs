@@ -8,6 +8,12 @@ using System.Windows;
 
 namespace Sudoku
 {
+    public struct Coordinate
+    {
+        public int x;
+        public int y;
+    }
+
     public class TBlock
     {
         public Coordinate[] field;
