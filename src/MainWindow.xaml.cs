@@ -518,8 +518,9 @@ namespace Sudoku
                             int val = Convert.ToInt32(field[i, j].tb.Text);
                             if (val < 10 && val > 0)
                             {
+                                // a solved digit already holds its value and stays black
+                                if (field[i, j].valueSet != val) field[i, j].tb.Foreground = new SolidColorBrush(Colors.Blue);
                                 field[i, j].valueSet = Convert.ToInt32(field[i, j].tb.Text);
-                                field[i, j].tb.Foreground = new SolidColorBrush(Colors.Blue);
                             }
                             else
                             {
