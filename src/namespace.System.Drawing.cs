@@ -1,6 +1,0 @@
-namespace System.Drawing
-{
-	class Color
-	{
-	}
-}
