@@ -495,7 +495,7 @@ namespace Sudoku
             {
                 for (int j = 0; j < 9; j++)
                 {
-                    if (field[i, j].tb.Foreground.ToString() != "#FF0000FF")
+                    if (field[i, j].tb.Foreground.ToString() != Colors.Blue.ToString())
                     {
                         field[i, j].tb.Text = "";
                         field[i, j].valueSet = -1;
@@ -618,7 +618,7 @@ namespace Sudoku
                         {
                             for (int m = 0; m < 9; m++)
                             {
-                                if (field[k, m].tb.Background.ToString() == "#FFFFFFFF")
+                                if (field[k, m].tb.Background.ToString() == Colors.White.ToString())
                                 {
                                     if (field[k, m].block == null)
                                     {
