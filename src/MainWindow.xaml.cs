@@ -235,7 +235,7 @@ namespace Sudoku
 
 
             //Check for boxes
-            bool formatError = true;
+            bool valid = true;
             bool[] boxNumCheck = new bool[10];
             bool[] colmCheck = new bool[10];
             bool[] rowsCheck = new bool[10];
@@ -248,7 +248,7 @@ namespace Sudoku
                 {
                     if (gBlock[i].cells[j].valueSet > 0)
                     {
-                        if (boxNumCheck[gBlock[i].cells[j].valueSet]) formatError = false;
+                        if (boxNumCheck[gBlock[i].cells[j].valueSet]) valid = false;
                         else boxNumCheck[gBlock[i].cells[j].valueSet] = true;
                     }
                 }
@@ -265,7 +265,7 @@ namespace Sudoku
                             if (rowsCheck[field[j, i].valueSet])
                             {
 
-                                formatError = false;
+                                valid = false;
                             }
                             else
                             {
@@ -286,7 +286,7 @@ namespace Sudoku
                             if (colmCheck[field[i, j].valueSet])
                             {
 
-                                formatError = false;
+                                valid = false;
                             }
                             else
                             {
@@ -296,7 +296,7 @@ namespace Sudoku
                 }
             }
 
-            return formatError;
+            return valid;
 
         }
 
