@@ -64,11 +64,11 @@ namespace Sudoku
                 {
                     string JsonString = Reader.ReadToEnd();
 
-                    var ms2 = new MemoryStream(Encoding.UTF8.GetBytes(JsonString));
+                    var ms = new MemoryStream(Encoding.UTF8.GetBytes(JsonString));
 
-                    var ser2 = new DataContractJsonSerializer(typeof(TSettings));
+                    var ser = new DataContractJsonSerializer(typeof(TSettings));
 
-                    parameter = ser2.ReadObject(ms2) as TSettings;
+                    parameter = ser.ReadObject(ms) as TSettings;
 
 
                 }
